@@ -1,0 +1,9 @@
+namespace Zaldaro.SurveyServicesModel
+{
+    public enum AuthenticationType
+    {
+        N,//none
+        B,//basic
+        D//digest
+    }
+}

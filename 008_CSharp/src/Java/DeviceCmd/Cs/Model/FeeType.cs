@@ -1,0 +1,8 @@
+namespace Zaldaro.SurveyServicesModel
+{
+    public enum FeeType
+    {
+        N,//no
+        Y//yes
+    }
+}

@@ -1,0 +1,72 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Zaldaro.BasicServices;
+using Zaldaro.BasicServices.BinaryProtocol;
+using Zaldaro.BasicServices.BinaryProtocol.Messages;
+using Zaldaro.SurveyServices;
+
+namespace Zaldaro.SurveyServices.BinaryProtocol.Messages
+{
+    public class GetProjectUsersResponse:ZaldaroResponse
+    {
+        private List<MemberInfo> _Members = new List<MemberInfo>();
+
+
+        protected GetProjectUsersResponse()
+            : base()
+        {
+        }
+
+        internal GetProjectUsersResponse(Stream ByteStream)
+            : base(ByteStream)
+        {
+        }
+
+        public GetProjectUsersResponse(UInt16 ReferenceMsgID)
+            : base(ReferenceMsgID)
+        {
+        }
+
+        public void AddMember(MemberInfo PI)
+        {
+            _Members.Add(PI);
+        }
+
+        protected override void Decode(Stream ByteStream)
+        {
+            base.Decode(ByteStream);
+
+            UInt16 Count = ZaldaroMessageDecoder.ReadUShort(ByteStream);
+
+            for (int i = 0; i < Count; i++)
+            {
+                MemberInfo PI = new MemberInfo();
+                PI.Decode(ByteStream);
+                _Members.Add(PI);
+            }
+        }
+
+        protected override void Encode(Stream ByteStream)
+        {
+            base.Encode(ByteStream);
+
+            ZaldaroMessageEncoder.Write(ByteStream, (UInt16)_Members.Count);
+            foreach (MemberInfo PI in _Members)
+            {
+                PI.Encode(ByteStream);
+            }
+        }
+
+        public MemberInfo[] Members
+        {
+            get { return _Members.ToArray(); }
+        }
+
+
+        public override Int16 MessageType
+        {
+            get { return (Int16)MessageTypes.GetProjectUsersResponse; }
+        }
+    }
+}

@@ -1,0 +1,67 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Zaldaro.BasicServices;
+using Zaldaro.BasicServices.BinaryProtocol;
+using Zaldaro.BasicServices.BinaryProtocol.Messages;
+using Zaldaro.SurveyServicesModel;
+
+namespace Zaldaro.SurveyServices.BinaryProtocol.Messages
+{
+    public class StartRelayClientSessionResponse : ZaldaroResponse
+    {
+        private List<RelayCaster> _relayCaster = new List<RelayCaster>();
+
+        protected StartRelayClientSessionResponse()
+        {
+			return ;
+        }
+
+        internal StartRelayClientSessionResponse(Stream ByteStream) : base(ByteStream)
+        {
+			return ;
+        }
+
+        public StartRelayClientSessionResponse(UInt16 ReferenceMsgID, RelayCaster[] relayCaster) : base(ReferenceMsgID)
+        {
+            _relayCaster.AddRange(relayCaster);
+
+			return ;
+        }
+
+        protected override void Decode(Stream ByteStream)
+        {
+            base.Decode(ByteStream);
+            ushort count = ZaldaroMessageDecoder.ReadUShort(ByteStream);
+            for (int i = 0; i < count; i++)
+            {
+                _relayCaster.Add(ZaldaroMessageDecoderEx.DecodeRelayCaster(ByteStream));
+            }
+			return ;
+        }
+
+        protected override void Encode(Stream ByteStream)
+        {
+            base.Encode(ByteStream);
+            ZaldaroMessageEncoder.Write(ByteStream, (ushort)_relayCaster.Count);
+            foreach (var rc in _relayCaster)
+            {
+                ZaldaroMessageEncoderEx.EncodeRelayCaster(ByteStream, rc);
+            }
+			return ;
+        }
+
+
+        public override short MessageType
+        {
+            get { return (short)MessageTypes.StartRelayClientSessionResponse; }
+        }
+
+
+
+        public RelayCaster[] RelayCasters
+        {
+            get { return _relayCaster.ToArray(); }
+        }
+    }
+}
