@@ -31,7 +31,7 @@ namespace Zaldaro.BasicServices.BinaryProtocol.Messages
             this._MsgVersion = 2;
         }
 
-        public override short MessageType { get { return (short)MsgTypes.CallHangedupNotification; } }
+        public override short MessageType { get { return (short)BasicServiceMessages.ChatClosedNotification; } }
 
         protected override void Decode(Stream ByteStream)
         {

@@ -95,7 +95,7 @@ namespace Zaldaro.BasicServices.BinaryProtocol.Messages
             this._MsgVersion = 2;
         }
 
-        public override short MessageType { get { return (short)MsgTypes.ChatMessageNotification; } }
+        public override short MessageType { get { return (short)BasicServiceMessages.ChatMsgNotification; } }
         
         protected override void Decode(Stream ByteStream)
         {

@@ -39,7 +39,7 @@ namespace Zaldaro.BasicServices.BinaryProtocol.Messages
             this._MsgVersion = 2;
         }
 
-        public override short MessageType { get { return (short)MsgTypes.UserChatStatusNotification; } }
+        public override short MessageType { get { return (short)BasicServiceMessages.UserChatStatusNotification; } }
 
         protected override void Decode(Stream ByteStream)
         {

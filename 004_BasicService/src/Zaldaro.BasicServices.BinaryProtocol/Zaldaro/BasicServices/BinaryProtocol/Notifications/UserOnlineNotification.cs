@@ -73,7 +73,7 @@ namespace Zaldaro.BasicServices.BinaryProtocol.Messages
             this._MsgVersion = 2;
         }
 
-        public override short MessageType { get { return (short)MsgTypes.UserNotificationResponse; } }
+        public override short MessageType { get { return (short)BasicServiceMessages.UserOnlineNotification; } }
 
         protected override void Decode(Stream ByteStream)
         {

@@ -49,7 +49,7 @@ namespace Zaldaro.BasicServices.BinaryProtocol.Messages
             ZaldaroMessageEncoder.Write(ByteStream, this._Msg);
         }
 
-        public override short MessageType { get { return (short)MsgTypes.ChatMessageRequest; } }
+        public override short MessageType { get { return (short)BasicServiceMessages.ChatMsgRequest; } }
     }
 
     public class LeaveChatRequest : InSessionRequest
@@ -80,6 +80,6 @@ namespace Zaldaro.BasicServices.BinaryProtocol.Messages
             ZaldaroMessageEncoder.Write(ByteStream, this._ChatID);
         }
 
-        public override short MessageType { get { return (short)MsgTypes.LeaveChatRequest; } }
+        public override short MessageType { get { return (short)BasicServiceMessages.LeaveChatRequest; } }
     }
 }

@@ -42,6 +42,6 @@ namespace Zaldaro.BasicServices.BinaryProtocol.Messages
         protected KeepAliveRequest() : base() { }
         internal KeepAliveRequest(Stream ByteStream) : base(ByteStream) { }
         public KeepAliveRequest(UInt64 SessionID):base(SessionID){}
-        public override short MessageType { get { return (short)MsgTypes.KeepAliveRequest; } }
+        public override short MessageType { get { return (short)BasicServiceMessages.KeepAliveRequest; } }
     }
 }

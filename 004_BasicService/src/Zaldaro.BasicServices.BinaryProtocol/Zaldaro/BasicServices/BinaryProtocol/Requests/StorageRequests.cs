@@ -81,6 +81,6 @@ namespace Zaldaro.BasicServices.BinaryProtocol.Messages
             _Inboxes.Add(ID);
         }
 
-        public override short MessageType { get { return (short)MsgTypes.UploadFilesRequest; } }
+        public override short MessageType { get { return (short)BasicServiceMessages.UploadFilesRequest; } }
     }
 }

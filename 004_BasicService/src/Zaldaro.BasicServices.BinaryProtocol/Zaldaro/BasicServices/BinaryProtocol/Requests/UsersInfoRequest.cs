@@ -8,6 +8,6 @@ namespace Zaldaro.BasicServices.BinaryProtocol.Messages
         internal UsersInfoRequest(Stream ByteStream) : base(ByteStream){}
         protected UsersInfoRequest() : base() { }
         public UsersInfoRequest (UInt64 SessionID) : base (SessionID){}
-        public override short MessageType { get { return (short)MsgTypes.UsersInfoRequest; } }
+        public override short MessageType { get { return (short)BasicServiceMessages.UserInfoRequest; } }
     }
 }

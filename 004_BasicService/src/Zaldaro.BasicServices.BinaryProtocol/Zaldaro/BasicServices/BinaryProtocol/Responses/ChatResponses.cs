@@ -8,6 +8,6 @@ namespace Zaldaro.BasicServices.BinaryProtocol.Messages
         protected ChatMsgResponse(){}
         internal ChatMsgResponse(Stream ByteStream):base(ByteStream){}
         public ChatMsgResponse(UInt16 ReferenceMsgID, UInt64 ID):base(ReferenceMsgID, ID){}
-        public override short MessageType { get { return (short)MsgTypes.ChatMessageResponse; } }
+        public override short MessageType { get { return (short)BasicServiceMessages.ChatMsgResponse; } }
     }
 }

@@ -30,7 +30,7 @@ namespace Zaldaro.BasicServices.BinaryProtocol.Messages
             this.UsedQuotaField	 = UsedQuota;
         }
 
-        public override short MessageType { get { return (short)MsgTypes.GetStorageInfoResponse; } }
+        public override short MessageType { get { return (short)BasicServiceMessages.GetStorageInfoResponse; } }
         
         protected override void Decode(Stream ByteStream)
         {

@@ -91,7 +91,7 @@ namespace Zaldaro.BasicServices.BinaryProtocol.Messages
         {
             get
             {
-                return (Int16)MsgTypes.LoginRequest;
+                return (Int16)BasicServiceMessages.LoginRequest;
             }
         }
     }
