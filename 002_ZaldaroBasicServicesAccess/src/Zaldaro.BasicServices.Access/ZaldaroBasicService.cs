@@ -53,7 +53,7 @@ namespace Zaldaro.BasicServices.Access
             }
             catch
             {}
-            if (!Path.IsPathRooted(proxyAssemblyPath)) proxyAssemblyPath = Path.Combine(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase), proxyAssemblyPath);
+            if (!Path.IsPathRooted(proxyAssemblyPath)) proxyAssemblyPath = Path.Combine(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location), proxyAssemblyPath);
             _ProxyAssembly = Assembly.LoadFrom(proxyAssemblyPath);
             _SessionProxy = LoadProxy<ISessionProxy>();
             _SessionProxy.OnSessionNotification += new SessionNotificationDelegate(_SessionProxy_OnSessionNotification);

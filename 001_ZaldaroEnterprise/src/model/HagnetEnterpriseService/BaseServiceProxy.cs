@@ -416,7 +416,7 @@ namespace zaldaro_service
                 {
                     user = new ZaldaroUserInfo();
                     user.username = user_info.Login;
-                    if (user_info.LoggedServices != ServiceType.eStNone)
+                    if (user_info.LoggedServices != (byte)ServiceType.eStNone)
                     {
                         user.status = zaldaro_enterprise.ZaldaroConnectionStatus.CONNECTED;
                     }
@@ -1507,12 +1507,12 @@ namespace zaldaro_service
                 CorrectionDataAge = relayStream.correctionDataAge,
                 Format = relayStream.format,
                 FormatDetails = relayStream.formatDetails,
-                Authentication = relayStream.authentication,
+                Authentication = (AuthenticationType)relayStream.authentication,
                 Bitrate = relayStream.bitrate,
                 Carrier = relayStream.carrier,
                 ComprEncryp = relayStream.comprEncryp,
                 Country = relayStream.country,
-                Fee = relayStream.fee,
+                Fee = (FeeType)relayStream.fee,
                 Generator = relayStream.generator,
                 NavSystem = relayStream.navSystem,
                 Network = relayStream.network,
@@ -1531,12 +1531,12 @@ namespace zaldaro_service
             ret.correctionDataAge = relayStream.CorrectionDataAge;
             ret.format = relayStream.Format;
             ret.formatDetails = relayStream.FormatDetails;
-            ret.authentication = relayStream.Authentication;
+            ret.authentication = (MountPointAuthenticationType)relayStream.Authentication;
             ret.bitrate = relayStream.Bitrate;
             ret.carrier = relayStream.Carrier;
             ret.comprEncryp = relayStream.ComprEncryp;
             ret.country = relayStream.Country;
-            ret.fee = relayStream.Fee;
+            ret.fee = (MountPointFeeType)relayStream.Fee;
             ret.generator = relayStream.Generator;
             ret.navSystem = relayStream.NavSystem;
             ret.network = relayStream.Network;
@@ -1698,7 +1698,7 @@ namespace zaldaro_service
                         {
                             try
                             {
-                                if (command.devices[0].state == NewState.connect)
+                                if (command.devices[0].state == ZaldaroDeviceState.Connected)
                                 {
                                     m_service.AttachLocalizationDevice(device, command.devices[0].integrated);
                                 }
@@ -1716,7 +1716,7 @@ namespace zaldaro_service
 
                     //markup
                     // 'Save device settings
-                    m_currentEnvironmentDevice = (command.devices[0].state == NewState.connect) ? command : null;
+                    m_currentEnvironmentDevice = (command.devices[0].state == ZaldaroDeviceState.Connected) ? command : null;
                 }
                 else
                 {

@@ -185,8 +185,8 @@ namespace Zaldaro.SurveyServices.Access
         
         public override string GetConfigFile()
         {
-            string ConfigPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
-            string Filename = Path.GetFileName(Assembly.GetExecutingAssembly().GetName().CodeBase);;
+            string ConfigPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
+            string Filename = Path.GetFileName(Assembly.GetExecutingAssembly().Location);;
             return Path.Combine(ConfigPath, Filename) + ".config";
         }
 

@@ -35,8 +35,8 @@ namespace Zaldaro.BasicServices.Proxy.Socket
         public override string GetConfigFile()
 		{
             // config file = assemblyname.dll.config : attention, le network prend * EXE.config *
-			string sModulePath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
-			string sModuleName = Path.GetFileName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+			string sModulePath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
+			string sModuleName = Path.GetFileName(Assembly.GetExecutingAssembly().Location);
 			string sConfigPath = Path.Combine(sModulePath, sModuleName) + ".config";
             return sConfigPath;
 		}
@@ -231,6 +231,65 @@ namespace Zaldaro.BasicServices.Proxy.Socket
         public override string GetProxyType()
         {
             return "Socket Survey";
+        }
+
+        #endregion
+
+        #region --- Notifications ----------------------------------------------------
+
+        protected override bool ManageNotification(ZaldaroNotification notif)
+        {
+            if (notif is ProjectNotificationMsg)
+            {
+                ProjectNotificationMsg msg = (ProjectNotificationMsg)notif;
+                ProjectNotification notification;
+                if (notif is ProjectCreatedNotificationMsg)
+                    notification = new ProjectCreatedNotification();
+                else if (notif is ProjectDeletedNotificationMsg)
+                    notification = new ProjectDeletedNotification();
+                else if (notif is UserAddedToProjectNotificationMsg)
+                    notification = new UserAddedToProjectNotification { ProjectMember = GetProxyProjectMember(((UserAddedToProjectNotificationMsg)notif).ProjectMember) };
+                else if (notif is UserRemovedFromProjectNotificationMsg)
+                    notification = new UserRemovedFromProjectNotification { ProjectMember = GetProxyProjectMember(((UserRemovedFromProjectNotificationMsg)notif).ProjectMember) };
+                else
+                    return base.ManageNotification(notif);
+                notification.Project = GetProxyProject(msg.ProjectInformation);
+
+                if (_ProjectNotification != null)
+                    _ProjectNotification(notification);
+                return true;
+            }
+
+            SurveyNotification surveyNotification;
+            if (notif is RealTimeStartRequestNotificationMsg)
+                surveyNotification = new RealTimeStartRequestNotification { SenderSessionInfo = ((RealTimeStartRequestNotificationMsg)notif).SenderSessionInfo };
+            else if (notif is RealTimeStopRequestNotificationMsg)
+                surveyNotification = new RealTimeStopRequestNotification();
+            else if (notif is RealTimeDataNotificationMsg)
+            {
+                RealTimeDataNotificationMsg msg = (RealTimeDataNotificationMsg)notif;
+                surveyNotification = new RealTimeDataNotification { DeviceGUID = msg.DeviceGUID, RealTimeData = msg.Data };
+            }
+            else if (notif is RealTimeStatusNotificationMsg)
+            {
+                RealTimeStatusNotificationMsg msg = (RealTimeStatusNotificationMsg)notif;
+                surveyNotification = new RealTimeStatusNotification { DeviceGUID = msg.DeviceGUID, Status = msg.Status };
+            }
+            else if (notif is RelayServerSessionStartedNotificationMsg)
+                surveyNotification = new RelayServerSessionStartedNotification { RelayCaster = ((RelayServerSessionStartedNotificationMsg)notif).RelayCaster };
+            else if (notif is RelayServerSessionEndedNotificationMsg)
+                surveyNotification = new RelayServerSessionEndedNotification { RelayCaster = ((RelayServerSessionEndedNotificationMsg)notif).RelayCaster };
+            else if (notif is DeviceStatusNotificationMsg)
+            {
+                ProjectConnectionInfo pc = ((DeviceStatusNotificationMsg)notif).ProjectConnection;
+                surveyNotification = new DeviceStatusNotification { ProjectConnectionData = new ProxyProjectConnection(pc.UserSession, pc.ConnectedDevice, GetProxyProject(pc.ConnectedProject)) };
+            }
+            else
+                return base.ManageNotification(notif);
+
+            if (_SurveyNotification != null)
+                _SurveyNotification(surveyNotification);
+            return true;
         }
 
         #endregion
