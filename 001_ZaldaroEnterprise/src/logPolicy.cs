@@ -31,7 +31,7 @@ internal static class LogPolicy
             string path = getRootDir();
             if (!Directory.Exists( path ))
                 Directory.CreateDirectory( path );
-            m_logFile = File.CreateText( path + "\\rpcLog.txt" );
+            m_logFile = File.CreateText( Path.Combine( path, "rpcLog.txt" ) );
             m_logFile.AutoFlush = true; // otherwise IO is biased towards file modify operations and notepad.exe shows no evolution...
         }
         catch (Exception )
