@@ -15,17 +15,23 @@ namespace ZaldaroBackend.Tests
     {
         public static readonly string RepoRoot = FindRepoRoot();
 
+        readonly bool _StartedHere;
+
+        /// <summary>Starts the stand-ins unless they already run; only those started here are stopped.</summary>
         public StubServers()
         {
-            Script("start");
+            _StartedHere = Script("status") != 0;
+            if (_StartedHere && Script("start") != 0)
+                throw new InvalidOperationException("stubs/stubs.sh start failed");
         }
 
         public void Dispose()
         {
-            Script("stop");
+            if (_StartedHere)
+                Script("stop");
         }
 
-        static void Script(string verb)
+        static int Script(string verb)
         {
             ProcessStartInfo psi = new ProcessStartInfo("bash", "\"" + Path.Combine(RepoRoot, "stubs", "stubs.sh") + "\" " + verb)
             {
@@ -34,8 +40,7 @@ namespace ZaldaroBackend.Tests
             using (Process p = Process.Start(psi))
             {
                 p.WaitForExit();
-                if (p.ExitCode != 0)
-                    throw new InvalidOperationException("stubs/stubs.sh " + verb + " failed with exit code " + p.ExitCode);
+                return p.ExitCode;
             }
         }
 

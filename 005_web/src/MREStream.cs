@@ -221,6 +221,12 @@ namespace Zaldaro.BasicServices.Proxy.Socket
                 {
                     _EndReaded = true;
                     _ValuePrev = 0;
+                    if (RB == 0) // the checksum ended the previous read, and is already in _Checksum
+                    {
+                        if (_Checksum != 0)
+                            throw new ZaldaroClientException(60005, "Invalid checksum");
+                        return 0;
+                    }
                     for (int i = 0; i < RB - 1; i++)
                         _Checksum ^= buffer[offset + i];
                     if (_Checksum != buffer[offset + RB - 1])

@@ -89,17 +89,12 @@ namespace ZaldaroServer
 
         /// <summary>
         /// A packet of messages (type 0x47): ack flag 0, payload length high first, payload.
-        /// MREStream.Read cannot end a packet whose unescaped bytes (13 header, body, checksum) are a
-        /// multiple of its 1024-byte reads (it checks the checksum against the wrong byte and the packet
-        /// and the next one are lost): such a body gets one byte after the payload, which the client
-        /// never reads (it reads the payload by its length).
         /// </summary>
         public static byte[] Messages(ushort packetId, uint deviceId, byte[] payload)
         {
             if (payload.Length > ushort.MaxValue)
                 throw new InvalidOperationException("Payload too long for one packet: " + payload.Length);
-            int pad = (13 + 3 + payload.Length + 1) % 1024 == 0 ? 1 : 0;
-            var body = new byte[3 + payload.Length + pad];
+            var body = new byte[3 + payload.Length];
             body[1] = (byte)(payload.Length >> 8);
             body[2] = (byte)payload.Length;
             Buffer.BlockCopy(payload, 0, body, 3, payload.Length);

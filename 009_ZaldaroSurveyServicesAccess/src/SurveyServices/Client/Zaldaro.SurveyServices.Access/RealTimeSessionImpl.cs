@@ -78,7 +78,7 @@ namespace Zaldaro.SurveyServices.Access
             }
             finally
             {
-                _ZaldaroSurveyService.NotifySessionTimer();
+                _ZaldaroSurveyService?.NotifySessionTimer(); // null once the Closed push has detached the session
             }
         }
     }
