@@ -466,22 +466,20 @@ namespace Zaldaro.SurveyServices.BinaryProtocol.Messages
     }
 
     ////////////////////////////////////////////////////////////////////////
-    public class AttachLocalizationDeviceRequest : InSessionRequest
+    public class AttachLocalizationDeviceRequest : DetachLocalizationDeviceRequest
     {
-        private Zaldaro.SurveyServicesModel.DeviceInfo _deviceInfo = null;
         private bool _integrated;
 
         #region Properties
-        public Zaldaro.SurveyServicesModel.DeviceInfo Device
-        {
-            get { return _deviceInfo; }
-        }
-
         public bool Integrated
         {
             get { return _integrated; }
         }
 
+        public override Int16 MessageType
+        {
+            get { return (Int16)SurveyServiceMessageFactory.MessageType.AttachLocalizationDevice; }
+        }
         #endregion
 
         #region Constructors
@@ -497,17 +495,9 @@ namespace Zaldaro.SurveyServices.BinaryProtocol.Messages
         public AttachLocalizationDeviceRequest(UInt64 SessionID,
                                      Zaldaro.SurveyServicesModel.DeviceInfo deviceInfo,
                                      bool integrated)
-            : base(SessionID)
+            : base(SessionID, deviceInfo)
         {
-            _deviceInfo = deviceInfo;
             _integrated = integrated;
-        }
-        #endregion
-
-        #region Properties
-        public override Int16 MessageType
-        {
-            get { return (Int16)SurveyServiceMessageFactory.MessageType.AttachLocalizationDevice; }
         }
         #endregion
 
@@ -516,31 +506,12 @@ namespace Zaldaro.SurveyServices.BinaryProtocol.Messages
         protected override void Decode(Stream ByteStream)
         {
             base.Decode(ByteStream);
-            // _deviceInfo
-            _deviceInfo = new Zaldaro.SurveyServicesModel.DeviceInfo();
-            _deviceInfo.DeviceID = ZaldaroMessageDecoder.ReadString(ByteStream);
-            _deviceInfo.Name = ZaldaroMessageDecoder.ReadString(ByteStream);
-            _deviceInfo.SN = ZaldaroMessageDecoder.ReadString(ByteStream);
-            _deviceInfo.DeviceModel = ZaldaroMessageDecoder.ReadString(ByteStream);
-            _deviceInfo.DeviceType = ZaldaroMessageDecoder.ReadString(ByteStream);
-            _deviceInfo.FWVersion = ZaldaroMessageDecoder.ReadString(ByteStream);
-            _deviceInfo.HWRevision = ZaldaroMessageDecoder.ReadString(ByteStream);
-            // _integrated
             _integrated = (ByteStream.ReadByte() == 1);
         }
 
         protected override void Encode(Stream ByteStream)
         {
             base.Encode(ByteStream);
-            // _deviceInfo
-            ZaldaroMessageEncoder.Write(ByteStream, _deviceInfo.DeviceID);
-            ZaldaroMessageEncoder.Write(ByteStream, _deviceInfo.Name);
-            ZaldaroMessageEncoder.Write(ByteStream, _deviceInfo.SN);
-            ZaldaroMessageEncoder.Write(ByteStream, _deviceInfo.DeviceModel);
-            ZaldaroMessageEncoder.Write(ByteStream, _deviceInfo.DeviceType);
-            ZaldaroMessageEncoder.Write(ByteStream, _deviceInfo.FWVersion);
-            ZaldaroMessageEncoder.Write(ByteStream, _deviceInfo.HWRevision);
-            // _integrated
             ByteStream.WriteByte((Byte)(_integrated ? 1 : 0));
         }
 
