@@ -14,6 +14,7 @@ namespace zaldaro_service
         public Chat m_chat;
         private BaseServiceProxy m_proxy;
         private SessionInfo m_sessionInfo;
+        private uint m_hash; // the SDK sets the chat's ID to an invalid one once it is left or closed
 
         public void SignOut()
         {
@@ -66,6 +67,7 @@ namespace zaldaro_service
         {	
             m_proxy = my_proxy;
             m_chat = my_chat;
+            m_hash = (uint)my_chat.ID;
             m_sessionInfo = info;
 		
             m_chat.OnMessage += Chat_OnMessage;
@@ -101,7 +103,7 @@ namespace zaldaro_service
 
         public uint GetHash()
         {
-            return (uint)m_chat.ID;
+            return m_hash;
         }
 
         public OutChatMessage Say(string message)
