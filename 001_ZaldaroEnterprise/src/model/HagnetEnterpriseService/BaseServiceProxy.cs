@@ -1062,13 +1062,17 @@ namespace zaldaro_service
                                     _Streams[mf.FileStream] = mf;
                                     _StreamPaths[mf.FileStream] = command.path;
                                 }
-                                mf.FileStream.ProgressChanged += new EventHandler<StreamWithProgress.ProgressChangedEventArgs>(FileDownload_ProgressChanged);
+                                StreamWithProgress.ProgressChangedEventArgs read = null; // reported once written: the push with the path comes when the file is whole and closed
+                                mf.FileStream.ProgressChanged += (sender, e) => read = e;
                                 byte[] buffer = new byte[1024];
                                 int len;
                                 while ((len = mf.FileStream.Read(buffer, 0, buffer.Length)) > 0 )
                                 {
                                     fs.Write(buffer,0,len);
+                                    if (read.BytesRead < read.Length) FileDownload_ProgressChanged(mf.FileStream, read);
                                 }
+                                fs.Close();
+                                FileDownload_ProgressChanged(mf.FileStream, read);
                            }
                            catch (Exception ex2)
                            {
