@@ -369,7 +369,7 @@ namespace ZaldaroBackend.Tests
             _Owned.Push(newer);
             newer.Login("alice", "alice1", ServiceType.eStField, true);
             Assert.NotNull(alice.Call(new ZaldaroCommand { contacts = new ZaldaroContact() }).contacts.error);
-            Assert.Empty(bob.GetProjectConnections().Where(c => c.UserSession.Username == "alice"));
+            Assert.DoesNotContain(bob.GetProjectConnections(), c => c.UserSession.Username == "alice");
             // ... and the SDK's keep-alive fails twice, as its timer would run it
             MethodInfo heartbeat = typeof(ZaldaroBasicService).GetMethod("SessionHeartbeatTimer", BindingFlags.NonPublic | BindingFlags.Instance);
             heartbeat.Invoke(before, new object[] { null });
