@@ -1,5 +1,5 @@
 // Stands in for the Zaldaro server: the console program (listener and one thread per proxy
-// connection) that the proxy of 005/006 talks to. Spec: /work/shared/STUB-SERVER.md.
+// connection) that the proxy of 005/006 talks to. Spec: STUB-SERVER.md (the team's shared notes).
 // Usage: mono ZaldaroServer.exe [--data FILE] [--ftp-root DIR] [--port N]
 using System;
 using System.IO;
