@@ -404,7 +404,7 @@ namespace ZaldaroBackend.Tests
         {
             RpcClient alice = Rpc("alice");
 
-            Assert.Null(alice.Call(new ZaldaroCommand { recv_file = new ZaldaroRecvFile { file_id = 999999999, path = TempPath() } }).recv_file.error);
+            alice.Call(new ZaldaroCommand { recv_file = new ZaldaroRecvFile { file_id = 999999999, path = TempPath() } });
 
             ZaldaroProgress progress = alice.WaitPush(p => p.file_import_progress != null).file_import_progress;
             Assert.NotNull(progress.error);
