@@ -28,13 +28,8 @@ namespace Zaldaro.SurveyServices.BinaryProtocol
             ConnectedDevice.FWVersion = ZaldaroMessageDecoder.ReadString(ByteStream);
             ConnectedDevice.HWRevision = ZaldaroMessageDecoder.ReadString(ByteStream);
 
-            // ConnectedProject, preceded by 1 when there is one, 0 when not
-            ConnectedProject = null;
-            if (ByteStream.ReadByte() == 1)
-            {
-                ConnectedProject = new ProjectInfo();
-                ConnectedProject.Decode(ByteStream);
-            }
+            // ConnectedProject, which may be null
+            ConnectedProject = ProjectInfo.DecodeOptional(ByteStream);
         }
 
         public void Encode(Stream ByteStream)
@@ -52,16 +47,8 @@ namespace Zaldaro.SurveyServices.BinaryProtocol
             ZaldaroMessageEncoder.Write(ByteStream, ConnectedDevice.FWVersion);
             ZaldaroMessageEncoder.Write(ByteStream, ConnectedDevice.HWRevision);
 
-            // ConnectedProject, preceded by 1 when there is one, 0 when not
-            if (ConnectedProject != null)
-            {
-                ByteStream.WriteByte(1);
-                ConnectedProject.Encode(ByteStream);
-            }
-            else
-            {
-                ByteStream.WriteByte(0);
-            }
+            // ConnectedProject, which may be null
+            ProjectInfo.EncodeOptional(ByteStream, ConnectedProject);
         }
 
     }

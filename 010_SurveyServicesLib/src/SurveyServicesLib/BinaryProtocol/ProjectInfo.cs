@@ -25,5 +25,22 @@ namespace Zaldaro.SurveyServices.BinaryProtocol
             ZaldaroMessageEncoder.Write(ByteStream, ProjectInboxID);
         }
 
+        /// <summary>A project that may be null: preceded by 1 when there is one, 0 when not.</summary>
+        public static ProjectInfo DecodeOptional(Stream ByteStream)
+        {
+            if (ByteStream.ReadByte() != 1)
+                return null;
+            ProjectInfo project = new ProjectInfo();
+            project.Decode(ByteStream);
+            return project;
+        }
+
+        public static void EncodeOptional(Stream ByteStream, ProjectInfo Project)
+        {
+            ByteStream.WriteByte((Byte)(Project != null ? 1 : 0));
+            if (Project != null)
+                Project.Encode(ByteStream);
+        }
+
     }
 }

@@ -33,28 +33,14 @@ namespace Zaldaro.SurveyServices.BinaryProtocol.Messages
         {
             base.Decode(ByteStream);
 
-            // the project is preceded by 1 when there is one, 0 when not
-            _Project = null;
-            if (ByteStream.ReadByte() == 1)
-            {
-                _Project = new ProjectInfo();
-                _Project.Decode(ByteStream);
-            }
+            _Project = ProjectInfo.DecodeOptional(ByteStream);
         }
 
         protected override void Encode(Stream ByteStream)
         {
             base.Encode(ByteStream);
 
-            if (_Project != null)
-            {
-                ByteStream.WriteByte(1);
-                _Project.Encode(ByteStream);
-            }
-            else
-            {
-                ByteStream.WriteByte(0);
-            }
+            ProjectInfo.EncodeOptional(ByteStream, _Project);
         }
 
         public override Int16 MessageType
