@@ -69,7 +69,7 @@ namespace ZaldaroBackend.Tests
             Assert.True(closed.WaitOne(20000), "the session did not close");
             Assert.Equal("bob", asker);
             Assert.Equal(new[] { "$GPGGA,1", "$GPGGA,2" }, data.OrderBy(line => line)); // each packet is delivered on its own thread-pool item
-            Assert.Equal(new[] { RealTimeSession.SessionStatus.Started, RealTimeSession.SessionStatus.Closed }, statuses.OrderBy(status => status));
+            Assert.Equal(new[] { RealTimeSession.SessionStatus.Started, RealTimeSession.SessionStatus.Closed }, statuses.OrderBy(status => status).ToArray());
 
             // no session has that device: the server's device error comes back typed
             Assert.Throws<DeviceManagerException>(() => _Bob.RequestRTSession("no-such-device"));
