@@ -85,6 +85,13 @@ namespace ZaldaroServer
                 _Pushes.Add(new KeyValuePair<Connection, ZaldaroMessage>(to.Connection, message));
         }
 
+        /// <summary>Pushes the message to every session of the users.</summary>
+        void Push(IEnumerable<User> to, ZaldaroMessage message)
+        {
+            foreach (Session s in to.SelectMany(u => SessionsOf(u)))
+                Push(s, message);
+        }
+
         IEnumerable<Session> SessionsOf(Company company) { return _Sessions.Values.Where(s => s.Company == company); }
         IEnumerable<Session> SessionsOf(User user) { return _Sessions.Values.Where(s => s.User == user); }
 
@@ -266,9 +273,7 @@ namespace ZaldaroServer
 
             // the other attendants learn of the chat from a notification with no text (no message id)
             var opened = new ChatMsgNotification(new TextMessage(s.Info, ""), 0, chat.Id, chat.Logins, DateTime.Now, DateTime.UtcNow);
-            foreach (User u in chat.Attendants.Where(u => u != s.User))
-                foreach (Session other in SessionsOf(u))
-                    Push(other, opened);
+            Push(chat.Attendants.Where(u => u != s.User), opened);
             return chat.Id;
         }
 
@@ -299,16 +304,12 @@ namespace ZaldaroServer
         {
             chat.Attendants.Remove(s.User);
             var left = new UserChatStatusNotification(DateTime.Now, chat.Id, new[] { s.User.Login }, false, DateTime.UtcNow);
-            foreach (User u in chat.Attendants)
-                foreach (Session other in SessionsOf(u))
-                    Push(other, left);
+            Push(chat.Attendants, left);
             if (chat.Attendants.Count > 1)
                 return;
             _Chats.Remove(chat.Id);
             var closed = new ChatClosedNotification(DateTime.Now, chat.Id, DateTime.UtcNow);
-            foreach (User u in chat.Attendants)
-                foreach (Session other in SessionsOf(u))
-                    Push(other, closed);
+            Push(chat.Attendants, closed);
         }
 
         #endregion
