@@ -4,11 +4,13 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using ProtoBuf;
 using Xunit;
 using zaldaro_enterprise;
+using zaldaro_service;
 using Zaldaro.BasicServices.Access;
 using Zaldaro.BasicServicesModel;
 using Zaldaro.SurveyServices.Access;
@@ -90,6 +92,14 @@ namespace ZaldaroBackend.Tests
                         rpc.Kill();
                 }
             }
+
+            // once stopped, the listener lets go of the port
+            TCPServerThread server = new TCPServerThread();
+            server.Start();
+            server.Stop();
+            TcpListener again = new TcpListener(IPAddress.Loopback, 62048);
+            again.Start();
+            again.Stop();
         }
 
         static TcpClient ConnectToRpc()

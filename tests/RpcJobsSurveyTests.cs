@@ -175,6 +175,18 @@ namespace ZaldaroBackend.Tests
             WaitUntil(() => !File.Exists(path), "the local file removed after the upload");
             ZaldaroInboxFiles listed = alice.Call(new ZaldaroCommand { inbox_files = new ZaldaroInboxFiles { inbox_id = CompanyInbox } }).inbox_files;
             Assert.Contains(listed.files, f => f.name == Path.GetFileName(path));
+
+            // an upload that fails (a newer login of alice ended the RPC's session) keeps the file
+            string kept = TempPath();
+            File.WriteAllBytes(kept, new byte[10]);
+            send.files[0].filename = kept;
+            ZaldaroSurveyService newer = new ZaldaroSurveyService();
+            _Owned.Push(newer);
+            newer.Login("alice", "alice1", ServiceType.eStField, true);
+            alice.Call(new ZaldaroCommand { send_files = send });
+            Assert.NotNull(alice.WaitPush(p => p.file_transfer_progress != null && p.file_transfer_progress.error != null).file_transfer_progress.error);
+            Thread.Sleep(500); // the clean-up follows the error push
+            Assert.True(File.Exists(kept));
         }
 
         [Fact]

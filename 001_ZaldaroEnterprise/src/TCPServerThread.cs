@@ -115,6 +115,7 @@ namespace zaldaro_service
                 else
                   Thread.Sleep(200);
             }
+            tcpListener.Stop();
         }
     }
 }

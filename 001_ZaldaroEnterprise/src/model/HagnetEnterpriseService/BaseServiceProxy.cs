@@ -801,6 +801,7 @@ namespace zaldaro_service
                                }
                                catch (Exception ex2)
                                {
+                                   tempFileList.RemoveAll(name => command.files.Exists(sent => sent.filename == name)); // not sent: keep the user's files, remove only the copies
                                    ret.error = ErrorFromException(ex2);
                                    ProtoCommand responce2 = InitProtoRequest();
                                    responce2.request.file_transfer_progress = CreateZaldaroProgress(null, ex2); 
