@@ -191,6 +191,19 @@ namespace ZaldaroBackend.Tests
         }
 
         [Fact]
+        public void AnMREPacketEscapesTheControlByteInItsHeaderAsInItsBody()
+        {
+            // packet id 16 (0x0010): its low byte is the control byte and goes out doubled
+            var frame = new MemoryStream();
+            Type mre = typeof(Zaldaro.BasicServices.Proxy.Socket.ZaldaroSocketServiceProxy).Assembly.GetType("Zaldaro.BasicServices.Proxy.Socket.MREGenericStream");
+            using (var packet = (Stream)Activator.CreateInstance(mre, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null,
+                                                                 new object[] { (short)0x10, 1u, false, frame }, null))
+                packet.Write(new byte[] { 0x10 }, 0, 1);
+
+            Assert.StartsWith("10-02-47-00-10-10-", BitConverter.ToString(frame.ToArray()));
+        }
+
+        [Fact]
         public void MessageTypeIdsAreUniqueAndFitTheTypeByte()
         {
             // The factory keeps its table private; it registers every concrete ZaldaroMessage of these two

@@ -73,24 +73,31 @@ namespace Zaldaro.BasicServices.Proxy.Socket
 
             byte[] TmpPacketID = BitConverter.GetBytes(_MREPacketID);
 
-            _virtualStream.Append(TmpPacketID[1]);
-            _virtualStream.Append(TmpPacketID[0]);
+            AppendEscaped(TmpPacketID[1]);
+            AppendEscaped(TmpPacketID[0]);
 
-            _virtualStream.Append(Convert.ToByte(DT.Year - 1900));
-            _virtualStream.Append(Convert.ToByte(DT.Month));
-            _virtualStream.Append(Convert.ToByte(DT.Day));
-            _virtualStream.Append(Convert.ToByte(DT.Hour));
-            _virtualStream.Append(Convert.ToByte(DT.Minute));
-            _virtualStream.Append(Convert.ToByte(DT.Second));
+            AppendEscaped(Convert.ToByte(DT.Year - 1900));
+            AppendEscaped(Convert.ToByte(DT.Month));
+            AppendEscaped(Convert.ToByte(DT.Day));
+            AppendEscaped(Convert.ToByte(DT.Hour));
+            AppendEscaped(Convert.ToByte(DT.Minute));
+            AppendEscaped(Convert.ToByte(DT.Second));
 
             byte[] TmpDeviceID = BitConverter.GetBytes(_DeviceID);
             for (int i = TmpDeviceID.Length - 1; i >= 0; i--)
             {
-                _virtualStream.Append(TmpDeviceID[i]);
+                AppendEscaped(TmpDeviceID[i]);
             }
 
 
             _EndWrited = false;
+        }
+
+        private void AppendEscaped(byte value)
+        {
+            if (value == Control)
+                _virtualStream.Append(Control);
+            _virtualStream.Append(value);
         }
 
         protected void WriteEnd()

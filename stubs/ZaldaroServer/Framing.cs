@@ -21,7 +21,7 @@ namespace ZaldaroServer
         public const byte AckType = 0x41, MessageType = 0x47;
 
         /// <summary>
-        /// Reads the next client packet: 10 02, 13 raw header bytes, the escaped body (ack flag, length
+        /// Reads the next client packet: 10 02, 13 escaped header bytes, the escaped body (ack flag, length
         /// high first, payload), the escaped checksum (3 XOR the body bytes), 10 03.
         /// Returns null at the end of the stream; throws InvalidDataException on a malformed packet.
         /// </summary>
@@ -33,7 +33,7 @@ namespace ZaldaroServer
             if (b < 0)
                 return null;
 
-            byte[] header = ReadRaw(s, 13);
+            byte[] header = ReadEscaped(s, 13);
             var p = new ClientPacket
             {
                 Type = header[0],
@@ -59,15 +59,11 @@ namespace ZaldaroServer
             return p;
         }
 
-        static byte[] ReadRaw(Stream s, int count)
+        static byte[] ReadEscaped(Stream s, int count)
         {
             var buffer = new byte[count];
             for (int i = 0; i < count; i++)
-            {
-                int b = s.ReadByte();
-                if (b < 0) throw new EndOfStreamException();
-                buffer[i] = (byte)b;
-            }
+                buffer[i] = ReadEscaped(s);
             return buffer;
         }
 

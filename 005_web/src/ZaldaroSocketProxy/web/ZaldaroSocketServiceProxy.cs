@@ -553,8 +553,11 @@ namespace Zaldaro.BasicServices.Proxy.Socket
                     }
                     continue;
                 }
-                catch
+                catch (Exception ex) when (!(ex is ThreadAbortException)) // an abort ends the thread: no connection to renew
                 {
+                    StartIndex = 0;
+                    Disconnect();
+                    Thread.Sleep(ReconnectionAttemptDelayMsec);
                 }
             }
         }
