@@ -70,6 +70,7 @@ namespace ZaldaroBackend.Tests
             Assert.Equal("bob", asker);
             Assert.Equal(new[] { "$GPGGA,1", "$GPGGA,2" }, data.OrderBy(line => line)); // each packet is delivered on its own thread-pool item
             Assert.Equal(new[] { RealTimeSession.SessionStatus.Started, RealTimeSession.SessionStatus.Closed }, statuses.OrderBy(status => status).ToArray());
+            session.Close(); // once more, after the Closed push: nothing left to close
 
             // no session has that device: the server's device error comes back typed
             Assert.Throws<DeviceManagerException>(() => _Bob.RequestRTSession("no-such-device"));

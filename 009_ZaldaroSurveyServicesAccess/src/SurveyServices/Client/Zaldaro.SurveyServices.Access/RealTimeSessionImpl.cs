@@ -72,13 +72,14 @@ namespace Zaldaro.SurveyServices.Access
 
         public override void Close()
         {
+            ZaldaroSurveyService service = _ZaldaroSurveyService; // null once the Closed push has detached the session
             try
             {
-                _ZaldaroSurveyService.SurveyProxy.StopRTSession(_ZaldaroSurveyService.GetSessionIDIfLogged(), _DeviceGUID);
+                service?.SurveyProxy.StopRTSession(service.GetSessionIDIfLogged(), _DeviceGUID);
             }
             finally
             {
-                _ZaldaroSurveyService?.NotifySessionTimer(); // null once the Closed push has detached the session
+                service?.NotifySessionTimer();
             }
         }
     }
