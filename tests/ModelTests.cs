@@ -16,7 +16,7 @@ namespace ZaldaroBackend.Tests
         static readonly DateTime T1 = new DateTime(2021, 3, 4, 5, 6, 7);
         static readonly DateTime T2 = new DateTime(2021, 3, 4, 4, 6, 7, DateTimeKind.Utc);
 
-        // ---------------------------------------------------------------- Chat (the real ChatImpl of 002)
+        // ---------------------------------------------------------------- Chat (the real ChatImpl of Zaldaro.BasicServices.Access)
 
         // ChatImpl is internal to Zaldaro.BasicServices.Access (no InternalsVisibleTo): it is built and its
         // internal/public members called through reflection, exactly as ZaldaroBasicService calls them.

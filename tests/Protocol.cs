@@ -6,7 +6,7 @@ namespace ZaldaroBackend.Tests
     static class Protocol
     {
         /// <summary>
-        /// Registers the 004 and 010 messages once per process, as the proxy's static constructors do
+        /// Registers the basic and survey messages once per process, as the proxy's static constructors do
         /// (the factory throws on a second registration).
         /// </summary>
         public static void EnsureInitialized()

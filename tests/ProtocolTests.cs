@@ -207,7 +207,7 @@ namespace ZaldaroBackend.Tests
         public void MessageTypeIdsAreUniqueAndFitTheTypeByte()
         {
             // The factory keeps its table private; it registers every concrete ZaldaroMessage of these two
-            // assemblies (Initializer.Initialize of 004 and 010), so the same types are enumerated here.
+            // assemblies (Initializer.Initialize of both BinaryProtocol assemblies), so the same types are enumerated here.
             var ids = new[] { typeof(ZaldaroMessage).Assembly, typeof(Zaldaro.SurveyServices.BinaryProtocol.Initializer).Assembly }
                 .SelectMany(a => a.GetTypes())
                 .Where(t => !t.IsAbstract && t.IsSubclassOf(typeof(ZaldaroMessage)))

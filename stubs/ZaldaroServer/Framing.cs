@@ -1,4 +1,4 @@
-// Stands in for the Zaldaro server: the MRE framing it speaks with the proxy (005 MREStream.cs,
+// Stands in for the Zaldaro server: the MRE framing it speaks with the proxy (Zaldaro.BasicServices.Proxy.Socket MREStream.cs,
 // MREGenericStream.cs), both directions exactly as STUB-SERVER.md spells them out.
 using System;
 using System.IO;

@@ -1,5 +1,5 @@
 // Stands in for the Zaldaro server: the console program (listener and one thread per proxy
-// connection) that the proxy of 005/006 talks to. Spec: STUB-SERVER.md (the team's shared notes).
+// connection) that the socket proxy (Zaldaro.SurveyServices.Proxy.Socket) talks to. Spec: STUB-SERVER.md (the team's shared notes).
 // Usage: mono ZaldaroServer.exe [--data FILE] [--ftp-root DIR] [--port N]
 using System;
 using System.IO;
@@ -34,7 +34,7 @@ namespace ZaldaroServer
             if (port != null) settings.Set("port", port);
             Directory.CreateDirectory(settings.FtpRoot);
 
-            // one message table per process: the basic (004) and survey (010) messages
+            // one message table per process: the basic and survey messages of the two BinaryProtocol assemblies
             Zaldaro.BasicServices.BinaryProtocol.Initializer.Initialize();
             Zaldaro.SurveyServices.BinaryProtocol.Initializer.Initialize();
 

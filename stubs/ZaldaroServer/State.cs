@@ -1,5 +1,5 @@
 // Stands in for the Zaldaro server: its in-memory state (sessions, chats, inbox files) and the
-// answers to the basic requests of 004. Survey requests (010) are in Survey.cs.
+// answers to the basic requests (Zaldaro.BasicServices.BinaryProtocol). Survey requests are in Survey.cs.
 using System;
 using System.Collections.Generic;
 using System.IO;
