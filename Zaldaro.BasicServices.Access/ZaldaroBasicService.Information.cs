@@ -7,7 +7,7 @@ using System.Runtime.CompilerServices;
 namespace Zaldaro.BasicServices.Access
 {
     /// <summary>
-    /// Zaldaro servicesw api. 
+    /// Zaldaro services API.
     /// </summary>
     public partial class ZaldaroBasicService
     {
@@ -62,7 +62,7 @@ namespace Zaldaro.BasicServices.Access
             }
             finally
             { NotifySessionTimer(); }
-            Dictionary<Chat, List<ChatHistoryEvent>> l = new Dictionary<Chat, List<ChatHistoryEvent>>();
+            Dictionary<Chat, List<ChatHistoryEvent>> historyByChat = new Dictionary<Chat, List<ChatHistoryEvent>>();
             foreach (ChatMessageNotification n in messages)
             {
                 ChatImpl chat;
@@ -81,20 +81,20 @@ namespace Zaldaro.BasicServices.Access
                     }
                 }
                 List<ChatHistoryEvent> chatHistory;
-                if (!l.TryGetValue(chat, out chatHistory))
+                if (!historyByChat.TryGetValue(chat, out chatHistory))
                 {
                     chatHistory = new List<ChatHistoryEvent>();
-                    l[chat] = chatHistory;
+                    historyByChat[chat] = chatHistory;
                 }
                 if ((joined != null && joined.Length > 0) || (leaved != null && leaved.Length > 0))
                     chatHistory.Add(new ChatHistoryEventAttendantsChanged(joined, leaved));
 
                 chatHistory.Add(new ChatHistoryEventMessage(new InChatMessageImpl(this, n.MsgID, new TextMessage(n.Msg.Sender, n.Msg.MessageBody), n.Timestamp, n.UTCTimestamp)));
             }
-            Dictionary<Chat, ChatHistoryEvent[]> l2 = new Dictionary<Chat, ChatHistoryEvent[]>();
-            foreach (Chat c in l.Keys)
-                l2[c] = l[c].ToArray();
-            return l2;
+            Dictionary<Chat, ChatHistoryEvent[]> result = new Dictionary<Chat, ChatHistoryEvent[]>();
+            foreach (Chat c in historyByChat.Keys)
+                result[c] = historyByChat[c].ToArray();
+            return result;
         }
 
         public void GetStorageInformation(out UInt64 TotalQuota, out UInt64 UsedQuota)

@@ -6,7 +6,7 @@ using System.Runtime.CompilerServices;
 namespace Zaldaro.BasicServices.Access
 {
     /// <summary>
-    /// Zaldaro servicesw api. 
+    /// Zaldaro services API.
     /// </summary>
     public partial class ZaldaroBasicService
     {

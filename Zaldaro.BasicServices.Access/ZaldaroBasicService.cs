@@ -39,7 +39,7 @@ namespace Zaldaro.BasicServices.Access
         private Object _ChatLocker = new Object();
         protected SessionInfo _SessionInfo;
         protected Timer _SessionTimer;
-        private int _KeepAliveTimer = 60 * 1000;
+        private int _KeepAliveInterval = 60 * 1000;
         private int retries;
 
         public ZaldaroBasicService()
@@ -49,7 +49,7 @@ namespace Zaldaro.BasicServices.Access
             string proxyAssemblyPath = config["ProxyAssemblyPath"];
             try
             {
-                _KeepAliveTimer = 60 * 1000;
+                _KeepAliveInterval = 60 * 1000;
             }
             catch
             {}
@@ -281,9 +281,9 @@ namespace Zaldaro.BasicServices.Access
             XmlDocument doc = new XmlDocument();
             doc.XmlResolver = null;
             doc.Load(ConfigFile);
-            XmlNodeList lista = doc.GetElementsByTagName("appSettings");
+            XmlNodeList appSettingsNodes = doc.GetElementsByTagName("appSettings");
             Dictionary<string, string> config = new Dictionary<string, string>();
-            foreach (XmlNode element in lista)
+            foreach (XmlNode element in appSettingsNodes)
             {
                 foreach (XmlNode x in element.ChildNodes)
                 {
@@ -299,16 +299,16 @@ namespace Zaldaro.BasicServices.Access
             return config;
         }
 
-        private int GetHeartbeathValue()
+        private int GetHeartbeatValue()
         {
-            return _KeepAliveTimer;
+            return _KeepAliveInterval;
         }
 
-        protected void InitializeSession(UInt64 SessionID, UserInfo UI)
+        protected void InitializeSession(UInt64 SessionID, UserInfo UserInformation)
         {
             _SessionID = SessionID;
-            _LoggedUserInfo = UI;
-            Int32 time = GetHeartbeathValue();
+            _LoggedUserInfo = UserInformation;
+            Int32 time = GetHeartbeatValue();
             retries = 0;
             _SessionTimer = new Timer(new TimerCallback(SessionHeartbeatTimer), null, time, time);
         }
@@ -320,7 +320,7 @@ namespace Zaldaro.BasicServices.Access
 
         protected void RestartSessionTimer()
         {
-            Int32 time = GetHeartbeathValue();
+            Int32 time = GetHeartbeatValue();
             if (_SessionTimer != null)
                 _SessionTimer.Change(time, time);
         }
