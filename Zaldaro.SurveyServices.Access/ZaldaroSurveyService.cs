@@ -186,7 +186,7 @@ namespace Zaldaro.SurveyServices.Access
         public override string GetConfigFile()
         {
             string ConfigPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-            string Filename = Path.GetFileName(Assembly.GetExecutingAssembly().Location);;
+            string Filename = Path.GetFileName(Assembly.GetExecutingAssembly().Location);
             return Path.Combine(ConfigPath, Filename) + ".config";
         }
 
@@ -197,10 +197,10 @@ namespace Zaldaro.SurveyServices.Access
 
         internal ulong GetSessionIDIfLogged()
         {
-            ulong id = UInt64.MaxValue;
+            ulong id = InvalidSessionID;
             lock (_SessionLocker)
             {
-                if (_SessionID == UInt64.MaxValue)
+                if (_SessionID == InvalidSessionID)
                 {
                     throw new NotLoggedException();
                 }
@@ -416,16 +416,16 @@ namespace Zaldaro.SurveyServices.Access
 
         public RelayCaster[] StartRelayClientSession(Wgs84Position Position)
         {
-            RelayCaster[] relayCaster = null;
+            RelayCaster[] relayCasters = null;
             try
             {
-                relayCaster = _SurveyProxy.StartRelayClientSession(GetSessionIDIfLogged(), Position);
+                relayCasters = _SurveyProxy.StartRelayClientSession(GetSessionIDIfLogged(), Position);
             }
             finally
             {
                 NotifySessionTimer();
             }
-            return relayCaster;
+            return relayCasters;
         }
 
         public RelayCaster StartRelayServerSession(Wgs84Position position, RelayDataStream relayDataStream)
