@@ -28,7 +28,7 @@ namespace Zaldaro.BasicServices.BinaryProtocol
         protected ZaldaroMessage ComputeLogMessage()
         {
             short msgType = GetMessageType();
-            if (msgType == 0)
+            if (msgType == (short)BasicServiceMessages.None)
                 return null;
 
             // Create an instance of the log message (and read it)
@@ -84,7 +84,7 @@ namespace Zaldaro.BasicServices.BinaryProtocol
                 m_Errors.Add(e);
             }
 
-            return 0; // Unknown type, leading to stop computation
+            return (short)BasicServiceMessages.None; // Unknown type, leading to stop computation
         }
 
         #region STATIC METHODS TO DECODE PRIMITIVE TYPES

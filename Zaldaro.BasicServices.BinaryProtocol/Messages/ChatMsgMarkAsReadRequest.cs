@@ -17,7 +17,7 @@ namespace Zaldaro.BasicServices.BinaryProtocol.Messages
 
         public override short MessageType {
             get {
-                return 11;
+                return (short)BasicServiceMessages.ChatMsgMarkAsReadRequest;
             }
         }
 

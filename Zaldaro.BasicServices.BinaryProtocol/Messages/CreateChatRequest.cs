@@ -19,7 +19,7 @@ namespace Zaldaro.BasicServices.BinaryProtocol.Messages
 
         public override short MessageType {
             get {
-                return 7;
+                return (short)BasicServiceMessages.CreateChatRequest;
             }
         }
 

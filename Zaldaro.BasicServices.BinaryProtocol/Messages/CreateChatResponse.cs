@@ -11,7 +11,7 @@ namespace Zaldaro.BasicServices.BinaryProtocol.Messages
 
         public override short MessageType {
             get {
-                return 8;
+                return (short)BasicServiceMessages.CreateChatResponse;
             }
         }
     }

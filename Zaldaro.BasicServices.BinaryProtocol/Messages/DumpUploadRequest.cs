@@ -81,7 +81,7 @@ namespace Zaldaro.BasicServices.BinaryProtocol.Messages
         {
             get
             {
-                return 104;
+                return (short)BasicServiceMessages.DumpUploadRequest;
             }
         }
 

@@ -38,7 +38,7 @@ namespace Zaldaro.BasicServices.BinaryProtocol.Messages
 
         public override short MessageType {
             get {
-                return 13;
+                return (short)BasicServiceMessages.ExceptionResponse;
             }
         }
     }
@@ -74,7 +74,7 @@ namespace Zaldaro.BasicServices.BinaryProtocol.Messages
         {
             get
             {
-                return 100;
+                return (short)BasicServiceMessages.ZaldaroExceptionResponse;
             }
         }
     }

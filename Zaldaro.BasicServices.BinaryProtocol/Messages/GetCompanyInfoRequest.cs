@@ -14,7 +14,7 @@ namespace Zaldaro.BasicServices.BinaryProtocol.Messages
 
         public override short MessageType {
             get {
-                return 21;
+                return (short)BasicServiceMessages.GetCompanyInfoRequest;
             }
         }
     }

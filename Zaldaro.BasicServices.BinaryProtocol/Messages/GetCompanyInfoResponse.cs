@@ -22,7 +22,7 @@ namespace Zaldaro.BasicServices.BinaryProtocol.Messages
 
         public override short MessageType {
             get {
-                return 23;
+                return (short)BasicServiceMessages.GetCompanyInfoResponse;
             }
         }
 

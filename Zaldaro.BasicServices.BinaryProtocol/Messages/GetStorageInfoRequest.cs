@@ -15,7 +15,7 @@ namespace Zaldaro.BasicServices.BinaryProtocol.Messages
         {
             get
             {
-                return 102;
+                return (short)BasicServiceMessages.GetStorageInfoRequest;
             }
         }
     }

@@ -12,7 +12,7 @@ namespace Zaldaro.BasicServices.BinaryProtocol.Messages
 
         public override short MessageType {
             get {
-                return 24;
+                return (short)BasicServiceMessages.GetUnreadChatMsgCountRequest;
             }
         }
     }

@@ -28,7 +28,7 @@ namespace Zaldaro.BasicServices.BinaryProtocol.Messages
 
         public override short MessageType {
             get {
-                return 15;
+                return (short)BasicServiceMessages.ListFileRequest;
             }
         }
     }

@@ -22,7 +22,7 @@ namespace Zaldaro.BasicServices.BinaryProtocol.Messages
 
         public override short MessageType {
             get {
-                return 16;
+                return (short)BasicServiceMessages.ListFileResponse;
             }
         }
 

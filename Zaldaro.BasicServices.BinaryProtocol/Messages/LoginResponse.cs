@@ -24,7 +24,7 @@ namespace Zaldaro.BasicServices.BinaryProtocol.Messages
 
         public override short MessageType {
             get {
-                return 2;
+                return (short)BasicServiceMessages.LoginResponse;
             }
         }
 

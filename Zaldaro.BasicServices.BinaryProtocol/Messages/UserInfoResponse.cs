@@ -23,7 +23,7 @@ namespace Zaldaro.BasicServices.BinaryProtocol.Messages
 
         public override short MessageType
         {
-            get { return 4;}
+            get { return (short)BasicServiceMessages.UserInfoResponse;}
         }
 
         protected void EncodeUI(UserInfo UI, Stream ByteStream)
