@@ -44,7 +44,7 @@ namespace Zaldaro.BasicServices.BinaryProtocol
             ByteStream.Write(Arg, 0, Arg.Length);
         }
 
-        static public void Write(Stream ByteStream, DateTime dt) { Write(ByteStream, (System.Int64)dt.Ticks); }
+        static public void Write(Stream ByteStream, DateTime dt) { Write(ByteStream, dt.Ticks); }
         static public void Write(Stream ByteStream, UInt16 Value)
         {
             byte[] Arg = BitConverter.GetBytes(Value);

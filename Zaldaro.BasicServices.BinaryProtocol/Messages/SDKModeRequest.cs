@@ -12,7 +12,7 @@ namespace Zaldaro.BasicServices.BinaryProtocol.Messages
 	    }
 
 	    public override short MessageType		{
-		    get { return (short)(int)(BasicServiceMessages.SDKModeRequest); }
+		    get { return (short)BasicServiceMessages.SDKModeRequest; }
 	    }
 
         protected SDKModeRequest()

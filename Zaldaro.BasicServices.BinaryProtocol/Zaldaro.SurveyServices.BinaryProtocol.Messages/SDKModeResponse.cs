@@ -10,7 +10,7 @@ namespace Zaldaro.SurveyServices.BinaryProtocol.Messages
     {
         public override short MessageType
         {
-            get { return (short)(int)(BasicServiceMessages.SDKModeResponse); }
+            get { return (short)BasicServiceMessages.SDKModeResponse; }
         }
 
         private SDKMode _mode;
@@ -36,7 +36,7 @@ namespace Zaldaro.SurveyServices.BinaryProtocol.Messages
         protected override void Encode(Stream ByteStream)
         {
             base.Encode(ByteStream);
-            ZaldaroMessageEncoder.Write(ByteStream, (ushort)(int)Mode);
+            ZaldaroMessageEncoder.Write(ByteStream, (ushort)Mode);
         }
 
         protected override void Decode(Stream ByteStream)
