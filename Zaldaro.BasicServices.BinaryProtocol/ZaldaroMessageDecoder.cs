@@ -120,9 +120,7 @@ namespace Zaldaro.BasicServices.BinaryProtocol
             if (l != len)
                 throw new Exception("Invalid string length");
 
-            string res = Encoding.UTF8.GetString(data, 0, l);
-
-            return res;
+            return Encoding.UTF8.GetString(data, 0, l);
         }
 
         public static UInt64 ReadULong(Stream ByteStream) {

@@ -30,8 +30,7 @@ namespace Zaldaro.BasicServices.BinaryProtocol.Messages
                     ConstructorInfo streamCtor = t.GetConstructor(BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public, null, new Type[] { typeof(Stream) }, null);
                     if (streamCtor == null) throw new Exception("Zaldaro message" + t.ToString() + " must specify a constructor with a stream parameter.");
 
-                    ZaldaroMessage msg = null;
-                    msg = (ZaldaroMessage)parameterlessCtor.Invoke(null);
+                    ZaldaroMessage msg = (ZaldaroMessage)parameterlessCtor.Invoke(null);
 
                     // 4) For each type, populate all the message types
                     if (_MessageType.ContainsKey(msg.MessageType)) throw new Exception("ID " + msg.MessageType + " already in use for other message.");
