@@ -68,9 +68,9 @@ namespace Zaldaro.BasicServices.BinaryProtocol.Messages
 
         internal ChatMsgNotification() {}
 
-        internal ChatMsgNotification(byte Msgversion)
+        internal ChatMsgNotification(byte MsgVersion)
         {
-            this._MsgVersion = Msgversion;
+            this._MsgVersion = MsgVersion;
         }
 
         internal ChatMsgNotification(Stream ByteStream) : base(ByteStream) { }

@@ -13,7 +13,7 @@ namespace Zaldaro.BasicServices.BinaryProtocol.Messages
      */
     public static class ZaldaroMessageObjectFactory
     {
-        private static Dictionary<Int16, Type> _MessageType = new Dictionary<Int16, Type>();
+        private static Dictionary<Int16, Type> _MessageTypes = new Dictionary<Int16, Type>();
 
         public static void AddTypesFrom(Assembly assembly)
         {
@@ -33,8 +33,8 @@ namespace Zaldaro.BasicServices.BinaryProtocol.Messages
                     ZaldaroMessage msg = (ZaldaroMessage)parameterlessCtor.Invoke(null);
 
                     // 4) For each type, populate all the message types
-                    if (_MessageType.ContainsKey(msg.MessageType)) throw new Exception("ID " + msg.MessageType + " already in use for other message.");
-                    _MessageType.Add(msg.MessageType, t);
+                    if (_MessageTypes.ContainsKey(msg.MessageType)) throw new Exception("ID " + msg.MessageType + " already in use for other message.");
+                    _MessageTypes.Add(msg.MessageType, t);
                 }
             }
         }
@@ -42,7 +42,7 @@ namespace Zaldaro.BasicServices.BinaryProtocol.Messages
         public static ZaldaroMessage CreateZaldaroMessage(Int16 MsgType, Stream DataStream)
         {
             Type MessageType;
-            if (!_MessageType.TryGetValue(MsgType, out MessageType)) throw new Exception("Message not recognized : " + MsgType);
+            if (!_MessageTypes.TryGetValue(MsgType, out MessageType)) throw new Exception("Message not recognized : " + MsgType);
 
 
             ConstructorInfo streamCtor = MessageType.GetConstructor(BindingFlags.NonPublic | BindingFlags.Instance, null, new Type[] { typeof(Stream) }, null);
