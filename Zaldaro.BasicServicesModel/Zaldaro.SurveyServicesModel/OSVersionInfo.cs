@@ -27,14 +27,14 @@ namespace Zaldaro.SurveyServicesModel
             szCSDVersionField = "NOT SET";
         }
 
-        public OSVersionInfo(uint _dwBuildNumberField, uint _dwMajorVersionField, uint _dwMinorVersionField, uint _dwOSVersionInfoSizeField, uint _dwPlatformIdField, string _szCSDVersionField)
+        public OSVersionInfo(uint dwBuildNumber, uint dwMajorVersion, uint dwMinorVersion, uint dwOSVersionInfoSize, uint dwPlatformId, string szCSDVersion)
         {
-            dwBuildNumberField = _dwBuildNumberField;
-            dwMajorVersionField = _dwMajorVersionField;
-            dwMinorVersionField = _dwMinorVersionField;
-            dwOSVersionInfoSizeField = _dwOSVersionInfoSizeField;
-            dwPlatformIdField = _dwPlatformIdField;
-            szCSDVersionField = _szCSDVersionField;
+            dwBuildNumberField = dwBuildNumber;
+            dwMajorVersionField = dwMajorVersion;
+            dwMinorVersionField = dwMinorVersion;
+            dwOSVersionInfoSizeField = dwOSVersionInfoSize;
+            dwPlatformIdField = dwPlatformId;
+            szCSDVersionField = szCSDVersion;
         }
 
         public uint dwOSVersionInfoSize
