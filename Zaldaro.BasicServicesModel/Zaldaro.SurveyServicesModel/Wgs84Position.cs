@@ -5,8 +5,8 @@ namespace Zaldaro.SurveyServicesModel
     [System.SerializableAttribute()]
     public class Wgs84Position
     {
-        private double _Latitude = new double();
-        private double _Longitude = new double();
+        private double _Latitude;
+        private double _Longitude;
 
         public Wgs84Position()
         {
