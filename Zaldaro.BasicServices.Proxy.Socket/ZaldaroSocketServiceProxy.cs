@@ -175,9 +175,6 @@ namespace Zaldaro.BasicServices.Proxy.Socket
             Random r = new Random((int)DateTime.Now.Ticks);
             _DefaultDeviceID = (uint)r.Next(0, Int32.MaxValue);
         
-            string ThisAssemblyPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
-            string ThisAssemblyName = Path.GetFileName(Assembly.GetExecutingAssembly().GetName().CodeBase);
-
             string ConfigFile = GetConfigFile();
 
             var config = LoadConfig(ConfigFile);
@@ -727,14 +724,14 @@ namespace Zaldaro.BasicServices.Proxy.Socket
 
         public void PerformLogout(ulong SessionID)
         {
-            EmptyResponse er = Sendmessage<EmptyResponse>(new LogoutRequest(SessionID));
+            Sendmessage<EmptyResponse>(new LogoutRequest(SessionID));
         }
 
   
 
         public void SendSessionHeartbeat(ulong SessionID)
         {
-            EmptyResponse er = Sendmessage<EmptyResponse>(new KeepAliveRequest(SessionID));
+            Sendmessage<EmptyResponse>(new KeepAliveRequest(SessionID));
         }
 
         public UserInfo[] GetUsersInfo(ulong SessionID)
@@ -805,7 +802,7 @@ namespace Zaldaro.BasicServices.Proxy.Socket
 
         public void MarkMsgAsRead(ulong SessionID, ulong MessageID)
         {
-            EmptyResponse r = Sendmessage<EmptyResponse>(new ChatMsgMarkAsReadRequest(SessionID, MessageID));
+            Sendmessage<EmptyResponse>(new ChatMsgMarkAsReadRequest(SessionID, MessageID));
         }
 
         public uint GetUnreadChatMsgCount(ulong SessionID)
@@ -832,7 +829,7 @@ namespace Zaldaro.BasicServices.Proxy.Socket
         public void LeaveChat(ulong SessionID, ulong ChatID)
         {
 
-            EmptyResponse lcr = Sendmessage<EmptyResponse>(new LeaveChatRequest(SessionID, ChatID));
+            Sendmessage<EmptyResponse>(new LeaveChatRequest(SessionID, ChatID));
         }
 
         #endregion
@@ -872,7 +869,7 @@ namespace Zaldaro.BasicServices.Proxy.Socket
             }
 
           
-            EmptyResponse er = Sendmessage<EmptyResponse>(ufreq);
+            Sendmessage<EmptyResponse>(ufreq);
         }
 
         public void UploadTechInfo(ulong SessionID, ZaldaroFile file, DumpType dumpType)
@@ -899,7 +896,7 @@ namespace Zaldaro.BasicServices.Proxy.Socket
                 ufreq.AddFile(file.Name, (ulong)file.FileStream.Length);
             }
 
-            EmptyResponse er = Sendmessage<EmptyResponse>(ufreq);
+            Sendmessage<EmptyResponse>(ufreq);
         }
 
 
