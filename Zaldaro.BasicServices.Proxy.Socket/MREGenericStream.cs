@@ -24,10 +24,10 @@ namespace Zaldaro.BasicServices.Proxy.Socket {
 			WriteByte(_AckRequired ? (byte)0x01 : (byte)0x00);
 
 			byte[] Payload = _TmpStream.ToArray();
-			var LenBytes = (Int16)Payload.Length;
-			byte[] LenBufferBytes = BitConverter.GetBytes(LenBytes);
-			Array.Reverse(LenBufferBytes);
-			Write(LenBufferBytes, 0, 2);
+			var PayloadLength = (Int16)Payload.Length;
+			byte[] LengthBytes = BitConverter.GetBytes(PayloadLength);
+			Array.Reverse(LengthBytes);
+			Write(LengthBytes, 0, 2);
 			Write(Payload, 0, Payload.Length);
 
 			base.Flush();

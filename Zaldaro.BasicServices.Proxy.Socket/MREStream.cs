@@ -290,7 +290,7 @@ namespace Zaldaro.BasicServices.Proxy.Socket
             #region Variables
 
             private readonly Stream _PhisicalS;
-            private byte[] stream = new byte[1024];
+            private byte[] buffer = new byte[1024];
             private int length;
 
             #endregion
@@ -308,7 +308,7 @@ namespace Zaldaro.BasicServices.Proxy.Socket
 
             public void Init()
             {
-                stream.Initialize();
+                buffer.Initialize();
                 length = 0;
             }
 
@@ -320,10 +320,10 @@ namespace Zaldaro.BasicServices.Proxy.Socket
             public bool Append(byte b)
             {
                 bool ret = true;
-                stream[length] = b;
+                buffer[length] = b;
                 length++;
 
-                if (length + 1 > stream.Length)
+                if (length + 1 > buffer.Length)
                     Flush();
 
                 return ret;
@@ -331,7 +331,7 @@ namespace Zaldaro.BasicServices.Proxy.Socket
 
             public void Flush()
             {
-                _PhisicalS.Write(stream, 0, length);
+                _PhisicalS.Write(buffer, 0, length);
                 Init();
             }
 

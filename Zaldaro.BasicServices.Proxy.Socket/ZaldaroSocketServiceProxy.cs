@@ -223,7 +223,7 @@ namespace Zaldaro.BasicServices.Proxy.Socket
             doc.Load(ConfigFile);
 
             XmlNodeList appsettings = doc.GetElementsByTagName("appSettings");
-            Dictionary<string, string> c = new Dictionary<string, string>();
+            Dictionary<string, string> config = new Dictionary<string, string>();
 
             foreach (XmlNode settings in appsettings)
             {
@@ -232,7 +232,7 @@ namespace Zaldaro.BasicServices.Proxy.Socket
                     try
                     {
                         if (n is XmlComment) continue;
-                        c.Add(n.Attributes["key"].Value, n.Attributes["value"].Value);
+                        config.Add(n.Attributes["key"].Value, n.Attributes["value"].Value);
                     }
                     catch
                     {
@@ -240,7 +240,7 @@ namespace Zaldaro.BasicServices.Proxy.Socket
                 }
             }
 
-            return c;
+            return config;
         }
 
         #region ID Management
@@ -377,16 +377,16 @@ namespace Zaldaro.BasicServices.Proxy.Socket
             if (MREInBuffer[StartIndex] == 71)
             {
                 int Length = BitConverter.ToUInt16(new byte[] { MREInBuffer[StartIndex + 15], MREInBuffer[StartIndex + 14] }, 0);
-                MemoryStream sr = new MemoryStream(MREInBuffer, StartIndex + 16, Length);
+                MemoryStream payload = new MemoryStream(MREInBuffer, StartIndex + 16, Length);
 
-                ZaldaroMessageDecoder mmr = new ZaldaroMessageDecoder(sr);
-                mmr.Decode();
+                ZaldaroMessageDecoder decoder = new ZaldaroMessageDecoder(payload);
+                decoder.Decode();
 
-                if (mmr.Errors.Count > 0)
-                    throw new Exception("Decoder errors : " + mmr.Errors[0].Message + " ...");
+                if (decoder.Errors.Count > 0)
+                    throw new Exception("Decoder errors : " + decoder.Errors[0].Message + " ...");
 
                 ThreadPool.QueueUserWorkItem( delegate(object state) {
-                ManageReceivedMessages(mmr.LoggedMessages);
+                ManageReceivedMessages(decoder.LoggedMessages);
                 });
             }
         }
@@ -428,9 +428,9 @@ namespace Zaldaro.BasicServices.Proxy.Socket
         {
             if (notif is ChatMsgNotification)
             {
-                ChatMsgNotification ChatNotification = (ChatMsgNotification)notif;
+                ChatMsgNotification ChatMsg = (ChatMsgNotification)notif;
 
-                ChatMessageNotification chatNotification = GetChatMessageNotification(ChatNotification);
+                ChatMessageNotification chatNotification = GetChatMessageNotification(ChatMsg);
 
                 if (_ChatNotification != null)
                     _ChatNotification(chatNotification);
