@@ -61,14 +61,14 @@ namespace Zaldaro.BasicServices.Proxy.Socket
 
         #region --- IProjectServiceProxy implementation ------------------------------
 
-        private ProxyProjectMember GetProxyProjectMember( MemberInfo pi )
+        private ProxyProjectMember GetProxyProjectMember( MemberInfo memberInfo )
         {
-            if (pi == null)
+            if (memberInfo == null)
                 return null;
-            ProxyProjectMember embeddedSummitProject = new ProxyProjectMember();
-            embeddedSummitProject.UserLogin = pi.UserLogin;
-            embeddedSummitProject.InboxID = pi.InboxID;
-            return embeddedSummitProject;
+            ProxyProjectMember member = new ProxyProjectMember();
+            member.UserLogin = memberInfo.UserLogin;
+            member.InboxID = memberInfo.InboxID;
+            return member;
         }
 
         public event ProjectNotificationDelegate OnProjectNotification
