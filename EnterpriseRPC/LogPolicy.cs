@@ -14,7 +14,7 @@ internal static class LogPolicy
             return rootDir;
         string appDir = Environment.GetFolderPath( Environment.SpecialFolder.ApplicationData );
         // rootDir = C:\Documents and Settings\<UserName>\Application Data\EnterpriseSDK\EnterpriseRPC
-        // check 'privirex' not to mix with service path as we create logs directly in the service dir
+        // check 'tpsdata' not to mix with service path as we create logs directly in the service dir
         int i = rootDir.LastIndexOf( @"\tpsdata\EnterpriseRPC", StringComparison.OrdinalIgnoreCase );
         if (i != -1)
         {
