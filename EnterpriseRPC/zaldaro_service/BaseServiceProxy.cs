@@ -1182,7 +1182,7 @@ namespace zaldaro_service
                 else
                     err.errorType = ZaldaroErrorDescribtion.ErrorType.eUndefinedError;
                 err.error_code = (int)((ZaldaroException)ex).Code;
-                err.message = ((ZaldaroException)ex).Message;
+                err.message = ex.Message;
             }
             else
             {
