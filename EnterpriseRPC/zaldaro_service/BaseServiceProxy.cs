@@ -61,8 +61,7 @@ namespace zaldaro_service
             try
             {
                 ProtoCommand responce = InitProtoRequest();
-                ZaldaroProject ZaldaroPrj = new ZaldaroProject();
-                responce.request.project = ZaldaroPrj;
+                responce.request.project = new ZaldaroProject();
 
                 // Send response to client
                 if (!WriteToClient(responce))
@@ -488,8 +487,7 @@ namespace zaldaro_service
                   })
             );
 
-            ZaldaroReadMessages ret = new ZaldaroReadMessages();
-            return ret;
+            return new ZaldaroReadMessages();
         }
 
         protected ZaldaroChat ProcessChat(ZaldaroChat command)
@@ -1445,8 +1443,7 @@ namespace zaldaro_service
             ZaldaroNTRIPCaster ret = new ZaldaroNTRIPCaster();
             ret.identifier = caster.Identifier;
             ret.host = caster.Host.Trim();
-            string Xcharacter = "X";
-            ret.host = ret.host.Trim(Xcharacter.ToCharArray());
+            ret.host = ret.host.Trim('X');
             ret.port = caster.Port;
             ret.fallbackHost = caster.FallbackHost;
             ret.fallbackPort = caster.FallbackPort;
