@@ -675,24 +675,24 @@ namespace zaldaro_service
             if (command == null) return null;
             ZaldaroSendFiles ret = new ZaldaroSendFiles();
             List<string> tempFileList = new List<string>();
-            ZaldaroFile mf;
+            ZaldaroFile file;
             string filename;
             int sep;
             int attempt;
             string path;
             try
             {
-                List<Inbox> mInboxes = new List<Inbox>();
+                List<Inbox> inboxes = new List<Inbox>();
                 foreach (UInt64 inb in command.inboxes)
                 {
                     Inbox i = GetInboxByID(inb);
                     if (i != null)
                     {
-                        mInboxes.Add(i);
+                        inboxes.Add(i);
                     }
                 }
 
-                List<ZaldaroFile> mFiles = new List<ZaldaroFile>();
+                List<ZaldaroFile> files = new List<ZaldaroFile>();
                 try
                 {
                     foreach (FileToSend file2send in command.files)
@@ -706,15 +706,15 @@ namespace zaldaro_service
 
                         try
                         {
-                            mf = new ZaldaroFile(filename);
-                            if (!mf.FileStream.CanRead)
+                            file = new ZaldaroFile(filename);
+                            if (!file.FileStream.CanRead)
                             {
                                 throw new Exception();
                             }
                         }
                         catch (Exception ex)
                         {
-                            mf = null;
+                            file = null;
                             if (!File.Exists(filename))
                             {
                                 throw new ZaldaroException(0, "Can't upload file " + filename + ": file does not exist.", ex);
@@ -755,7 +755,7 @@ namespace zaldaro_service
                                     try
                                     {
                                         File.Copy(filename, temp_path, true);
-                                        mf = new ZaldaroFile(temp_path);
+                                        file = new ZaldaroFile(temp_path);
                                         tempFileList.Add(temp_path);
                                         break;
                                     }
@@ -766,25 +766,25 @@ namespace zaldaro_service
                                 } while (attempt <= 100);
                             }
                         }
-                        if (mf != null)
+                        if (file != null)
                         {
-                            mFiles.Add(mf);
+                            files.Add(file);
                             lock (_Streams)
                             {
-                                _Streams[mf.FileStream] = mf;
+                                _Streams[file.FileStream] = file;
                             }
-                            mf.FileStream.ProgressChanged += new EventHandler<StreamWithProgress.ProgressChangedEventArgs>(FileUpload_ProgressChanged);
+                            file.FileStream.ProgressChanged += new EventHandler<StreamWithProgress.ProgressChangedEventArgs>(FileUpload_ProgressChanged);
                         }
                     }
 
                 }
                 catch (Exception ex)
                 {
-                    foreach (ZaldaroFile f in mFiles)
+                    foreach (ZaldaroFile f in files)
                     { 
                         f.Dispose();
                     }
-                    mFiles.Clear();
+                    files.Clear();
                     throw ex;
                 }
 
@@ -795,7 +795,7 @@ namespace zaldaro_service
                            {
                                try
                                {
-                                   m_service.UploadFiles(mFiles.ToArray(), mInboxes.ToArray());
+                                   m_service.UploadFiles(files.ToArray(), inboxes.ToArray());
                                }
                                catch (Exception ex2)
                                {
@@ -809,11 +809,11 @@ namespace zaldaro_service
                            }
                            finally
                            {
-                               foreach (ZaldaroFile f in mFiles)
+                               foreach (ZaldaroFile f in files)
                                {
                                    f.Dispose();
                                }
-                               mFiles.Clear();
+                               files.Clear();
                                
                                foreach (string f in tempFileList)
                                {
@@ -1024,14 +1024,14 @@ namespace zaldaro_service
                     {
                         if (file.Id != 0 || file.Name.Length != 0)
                         {
-                            zaldaro_enterprise.ZaldaroFileInfo mInfo = new zaldaro_enterprise.ZaldaroFileInfo();
-                            mInfo.id = file.Id;
-                            mInfo.name = file.Name;
-                            mInfo.descr = file.Description;
-                            mInfo.ext = file.Extension;
-                            mInfo.time = file.TransferDate.ToShortDateString() + ' ' + file.TransferDate.ToShortTimeString();
-                            mInfo.type = file.Type;
-                            ret.files.Add(mInfo);
+                            zaldaro_enterprise.ZaldaroFileInfo fileInfo = new zaldaro_enterprise.ZaldaroFileInfo();
+                            fileInfo.id = file.Id;
+                            fileInfo.name = file.Name;
+                            fileInfo.descr = file.Description;
+                            fileInfo.ext = file.Extension;
+                            fileInfo.time = file.TransferDate.ToShortDateString() + ' ' + file.TransferDate.ToShortTimeString();
+                            fileInfo.type = file.Type;
+                            ret.files.Add(fileInfo);
                         }
                     }
                 }
@@ -1053,31 +1053,31 @@ namespace zaldaro_service
                 ThreadPool.QueueUserWorkItem(
                        new WaitCallback((object _) =>
                        {
-                           ZaldaroFile mf = null;
+                           ZaldaroFile file = null;
                            try {
-                                mf = m_service.DownloadFile(command.file_id);
+                                file = m_service.DownloadFile(command.file_id);
                                 lock (_Streams)
                                 {
-                                    _Streams[mf.FileStream] = mf;
-                                    _StreamPaths[mf.FileStream] = command.path;
+                                    _Streams[file.FileStream] = file;
+                                    _StreamPaths[file.FileStream] = command.path;
                                 }
                                 StreamWithProgress.ProgressChangedEventArgs read = null; // reported once written: the push with the path comes when the file is whole and closed
-                                mf.FileStream.ProgressChanged += (sender, e) => read = e;
+                                file.FileStream.ProgressChanged += (sender, e) => read = e;
                                 byte[] buffer = new byte[1024];
                                 int len;
-                                while ((len = mf.FileStream.Read(buffer, 0, buffer.Length)) > 0 )
+                                while ((len = file.FileStream.Read(buffer, 0, buffer.Length)) > 0 )
                                 {
                                     fs.Write(buffer,0,len);
-                                    if (read.BytesRead < read.Length) FileDownload_ProgressChanged(mf.FileStream, read);
+                                    if (read.BytesRead < read.Length) FileDownload_ProgressChanged(file.FileStream, read);
                                 }
                                 fs.Close();
-                                FileDownload_ProgressChanged(mf.FileStream, read);
+                                FileDownload_ProgressChanged(file.FileStream, read);
                            }
                            catch (Exception ex2)
                            {
                                ret.error = ErrorFromException(ex2);
                                ProtoCommand responce2 = InitProtoRequest();
-                               responce2.request.file_import_progress = CreateZaldaroProgress(mf, ex2);
+                               responce2.request.file_import_progress = CreateZaldaroProgress(file, ex2);
                                WriteToClient(responce2);
                            }
                            finally
@@ -1096,25 +1096,25 @@ namespace zaldaro_service
 
         private ZaldaroInbox BuildInbox(IObjectWithInbox obj)
         {
-            ZaldaroInbox mInbox = new ZaldaroInbox();
-            mInbox.id = obj.ObjectInbox.ID;
-            mInbox.name = obj.Name;
-            mInbox.inbox_type = obj.ObjectInbox.InboxType;
+            ZaldaroInbox inbox = new ZaldaroInbox();
+            inbox.id = obj.ObjectInbox.ID;
+            inbox.name = obj.Name;
+            inbox.inbox_type = obj.ObjectInbox.InboxType;
             
             CacheInbox(obj.ObjectInbox);
 
-            if (mInbox.inbox_type.CompareTo("User") != 0)
+            if (inbox.inbox_type.CompareTo("User") != 0)
             {
                 foreach (IObjectWithInbox subObj in obj.GetSubObjects())
                 {
                     if (subObj != null)
                     {
-                        ZaldaroInbox mSubInbox = BuildInbox(subObj);
-                        mInbox.subInboxes.Add(mSubInbox);                        
+                        ZaldaroInbox subInbox = BuildInbox(subObj);
+                        inbox.subInboxes.Add(subInbox);                        
                     }
                 }
             }
-            return mInbox;
+            return inbox;
         }
 
         protected ZaldaroInbox ProcessInbox(ZaldaroInbox command)
