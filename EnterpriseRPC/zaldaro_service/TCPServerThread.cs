@@ -65,7 +65,7 @@ namespace zaldaro_service
                 LogPolicy.Report("Unable to start server on 127.0.0.1:62048. " + ex.Message);
                 m_StopJob = true;
             }
-            LinkedList<BaseServiceProxy> service_proxy = new LinkedList<BaseServiceProxy>();
+            LinkedList<BaseServiceProxy> service_proxies = new LinkedList<BaseServiceProxy>();
             decimal NoConnectionsDuringPeriod= 0;
             while (!m_StopJob)
             {
@@ -76,8 +76,8 @@ namespace zaldaro_service
                     LogPolicy.Report("Client Connected: " + tcpClient.Client.RemoteEndPoint.ToString());
                     try
                     {
-                        service_proxy.AddLast(new BaseServiceProxy(tcpClient));
-                        service_proxy.Last.Value.Start();
+                        service_proxies.AddLast(new BaseServiceProxy(tcpClient));
+                        service_proxies.Last.Value.Start();
                     }
                     catch (Exception ex)
                     {
@@ -91,7 +91,7 @@ namespace zaldaro_service
                 {
                   int active = 0;
                   int terminated = 0;
-                  foreach (BaseServiceProxy sp in service_proxy)
+                  foreach (BaseServiceProxy sp in service_proxies)
                     if (!sp.IsTerminated())
                       ++active;
                     else
@@ -106,10 +106,10 @@ namespace zaldaro_service
                     if (terminated > 0)
                     {
                       LinkedList<BaseServiceProxy> active_list = new LinkedList<BaseServiceProxy>();
-                      foreach (BaseServiceProxy sp in service_proxy)
+                      foreach (BaseServiceProxy sp in service_proxies)
                         if (!sp.IsTerminated())
                           active_list.AddLast(sp);
-                      service_proxy = active_list;
+                      service_proxies = active_list;
                     }
                 }
                 else
