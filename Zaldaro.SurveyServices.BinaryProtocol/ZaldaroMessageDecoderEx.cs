@@ -15,8 +15,8 @@ namespace Zaldaro.SurveyServices.BinaryProtocol
             aResult.Position = new Wgs84Position();
 
             aResult.Authentication = (AuthenticationType)ByteStream.ReadByte();
-            aResult.Bitrate = (uint)(ushort)ZaldaroMessageDecoder.ReadULong(ByteStream);
-            aResult.Carrier = (uint)ZaldaroMessageDecoder.ReadUShort(ByteStream);
+            aResult.Bitrate = (ushort)ZaldaroMessageDecoder.ReadULong(ByteStream);
+            aResult.Carrier = ZaldaroMessageDecoder.ReadUShort(ByteStream);
             aResult.ComprEncryp = ZaldaroMessageDecoder.ReadString(ByteStream);
             aResult.Country = ZaldaroMessageDecoder.ReadString(ByteStream);
             aResult.Fee = (FeeType)ByteStream.ReadByte();
@@ -28,10 +28,10 @@ namespace Zaldaro.SurveyServices.BinaryProtocol
 
             aResult.NavSystem = ZaldaroMessageDecoder.ReadString(ByteStream);
             aResult.Network = ZaldaroMessageDecoder.ReadString(ByteStream);
-            aResult.Nmea = (uint)ZaldaroMessageDecoder.ReadUShort(ByteStream);
+            aResult.Nmea = ZaldaroMessageDecoder.ReadUShort(ByteStream);
             aResult.Position.Latitude = ZaldaroMessageDecoder.ReadDouble(ByteStream);
             aResult.Position.Longitude = ZaldaroMessageDecoder.ReadDouble(ByteStream);
-            aResult.Solution = (uint)ZaldaroMessageDecoder.ReadUShort(ByteStream);
+            aResult.Solution = ZaldaroMessageDecoder.ReadUShort(ByteStream);
             if (ByteStream.Position < ByteStream.Length)
             {
                 try
@@ -55,7 +55,7 @@ namespace Zaldaro.SurveyServices.BinaryProtocol
             aResult.Format = ZaldaroMessageDecoder.ReadString(ByteStream);
             aResult.Identifier = ZaldaroMessageDecoder.ReadString(ByteStream);
             aResult.Name = ZaldaroMessageDecoder.ReadString(ByteStream);
-            aResult.Nmea = (uint)ZaldaroMessageDecoder.ReadUShort(ByteStream);
+            aResult.Nmea = ZaldaroMessageDecoder.ReadUShort(ByteStream);
             aResult.Password = ZaldaroMessageDecoder.ReadString(ByteStream);
             aResult.User = ZaldaroMessageDecoder.ReadString(ByteStream);
 
@@ -67,9 +67,9 @@ namespace Zaldaro.SurveyServices.BinaryProtocol
             RelayCaster aResult = new RelayCaster();
 
             aResult.FallbackHost = ZaldaroMessageDecoder.ReadString(ByteStream);
-            aResult.FallbackPort = (uint)ZaldaroMessageDecoder.ReadUShort(ByteStream);
+            aResult.FallbackPort = ZaldaroMessageDecoder.ReadUShort(ByteStream);
             aResult.Host = ZaldaroMessageDecoder.ReadString(ByteStream);
-            aResult.Port = (uint)ZaldaroMessageDecoder.ReadUShort(ByteStream);
+            aResult.Port = ZaldaroMessageDecoder.ReadUShort(ByteStream);
             aResult.Identifier = ZaldaroMessageDecoder.ReadString(ByteStream);
             ushort aMountPointCount = ZaldaroMessageDecoder.ReadUShort(ByteStream);
             aResult.Mountpoints = new MountPoint[aMountPointCount];

@@ -34,8 +34,8 @@ namespace Zaldaro.SurveyServices.BinaryProtocol
             ZaldaroMessageEncoder.Write(ByteStream, rds.NavSystem);
             ZaldaroMessageEncoder.Write(ByteStream, rds.Network);
             ZaldaroMessageEncoder.Write(ByteStream, (ushort)rds.Nmea);
-            ZaldaroMessageEncoder.Write(ByteStream, (double)rds.Position.Latitude);
-            ZaldaroMessageEncoder.Write(ByteStream, (double)rds.Position.Longitude);
+            ZaldaroMessageEncoder.Write(ByteStream, rds.Position.Latitude);
+            ZaldaroMessageEncoder.Write(ByteStream, rds.Position.Longitude);
             ZaldaroMessageEncoder.Write(ByteStream, (ushort)rds.Solution);
             ByteStream.WriteByte((byte)rds.NtripVersion);
             ZaldaroMessageEncoder.Write(ByteStream, rds.CorrectionDataAge);

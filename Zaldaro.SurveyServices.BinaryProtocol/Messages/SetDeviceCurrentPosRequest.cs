@@ -69,6 +69,6 @@ namespace Zaldaro.SurveyServices.BinaryProtocol.Messages
             _AcquisitionDateTime = ZaldaroMessageDecoder.ReadDateTime(ByteStream);
         }
 
-        public override Int16 MessageType { get { return (Int16)51; } }
+        public override Int16 MessageType { get { return 51; } }
     }
 }
