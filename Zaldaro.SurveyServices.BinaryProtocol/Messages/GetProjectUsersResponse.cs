@@ -28,9 +28,9 @@ namespace Zaldaro.SurveyServices.BinaryProtocol.Messages
         {
         }
 
-        public void AddMember(MemberInfo PI)
+        public void AddMember(MemberInfo Member)
         {
-            _Members.Add(PI);
+            _Members.Add(Member);
         }
 
         protected override void Decode(Stream ByteStream)
@@ -41,9 +41,9 @@ namespace Zaldaro.SurveyServices.BinaryProtocol.Messages
 
             for (int i = 0; i < Count; i++)
             {
-                MemberInfo PI = new MemberInfo();
-                PI.Decode(ByteStream);
-                _Members.Add(PI);
+                MemberInfo Member = new MemberInfo();
+                Member.Decode(ByteStream);
+                _Members.Add(Member);
             }
         }
 
@@ -52,9 +52,9 @@ namespace Zaldaro.SurveyServices.BinaryProtocol.Messages
             base.Encode(ByteStream);
 
             ZaldaroMessageEncoder.Write(ByteStream, (UInt16)_Members.Count);
-            foreach (MemberInfo PI in _Members)
+            foreach (MemberInfo Member in _Members)
             {
-                PI.Encode(ByteStream);
+                Member.Encode(ByteStream);
             }
         }
 

@@ -78,8 +78,8 @@ namespace Zaldaro.SurveyServices.BinaryProtocol.Messages
         protected override void Decode(Stream ByteStream)
         {
             base.Decode(ByteStream);
-            UInt16 I = ZaldaroMessageDecoder.ReadUShort(ByteStream);
-            for (int i = 0; i < I; ++i)
+            UInt16 Count = ZaldaroMessageDecoder.ReadUShort(ByteStream);
+            for (int i = 0; i < Count; ++i)
             {
                 ProjectInfo pInfo = new ProjectInfo();
                 pInfo.Decode(ByteStream);
@@ -405,8 +405,8 @@ namespace Zaldaro.SurveyServices.BinaryProtocol.Messages
         protected override void Decode(Stream ByteStream)
         {
             base.Decode(ByteStream);
-            UInt16 I = ZaldaroMessageDecoder.ReadUShort(ByteStream);
-            for (int i = 0; i < I; ++i)
+            UInt16 Count = ZaldaroMessageDecoder.ReadUShort(ByteStream);
+            for (int i = 0; i < Count; ++i)
             {
                 _RelayDataStreams.Add(ZaldaroMessageDecoderEx.DecodeRelayDataStream(ByteStream));
             }
