@@ -10,7 +10,7 @@ namespace Zaldaro.SurveyServices.BinaryProtocol.Messages
 {
     public class StartRelayClientSessionResponse : ZaldaroResponse
     {
-        private List<RelayCaster> _relayCaster = new List<RelayCaster>();
+        private List<RelayCaster> _relayCasters = new List<RelayCaster>();
 
         protected StartRelayClientSessionResponse()
         {
@@ -22,9 +22,9 @@ namespace Zaldaro.SurveyServices.BinaryProtocol.Messages
 			return ;
         }
 
-        public StartRelayClientSessionResponse(UInt16 ReferenceMsgID, RelayCaster[] relayCaster) : base(ReferenceMsgID)
+        public StartRelayClientSessionResponse(UInt16 ReferenceMsgID, RelayCaster[] relayCasters) : base(ReferenceMsgID)
         {
-            _relayCaster.AddRange(relayCaster);
+            _relayCasters.AddRange(relayCasters);
 
 			return ;
         }
@@ -35,7 +35,7 @@ namespace Zaldaro.SurveyServices.BinaryProtocol.Messages
             ushort count = ZaldaroMessageDecoder.ReadUShort(ByteStream);
             for (int i = 0; i < count; i++)
             {
-                _relayCaster.Add(ZaldaroMessageDecoderEx.DecodeRelayCaster(ByteStream));
+                _relayCasters.Add(ZaldaroMessageDecoderEx.DecodeRelayCaster(ByteStream));
             }
 			return ;
         }
@@ -43,8 +43,8 @@ namespace Zaldaro.SurveyServices.BinaryProtocol.Messages
         protected override void Encode(Stream ByteStream)
         {
             base.Encode(ByteStream);
-            ZaldaroMessageEncoder.Write(ByteStream, (ushort)_relayCaster.Count);
-            foreach (var rc in _relayCaster)
+            ZaldaroMessageEncoder.Write(ByteStream, (ushort)_relayCasters.Count);
+            foreach (var rc in _relayCasters)
             {
                 ZaldaroMessageEncoderEx.EncodeRelayCaster(ByteStream, rc);
             }
@@ -61,7 +61,7 @@ namespace Zaldaro.SurveyServices.BinaryProtocol.Messages
 
         public RelayCaster[] RelayCasters
         {
-            get { return _relayCaster.ToArray(); }
+            get { return _relayCasters.ToArray(); }
         }
     }
 }
