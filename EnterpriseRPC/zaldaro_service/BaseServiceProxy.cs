@@ -1733,7 +1733,7 @@ namespace zaldaro_service
                     }
                     OperatingSystem os = System.Environment.OSVersion;
                     String SPinfo = "";
-                    OSVersionInfo osVersion = new OSVersionInfo((uint)os.Version.Build, (uint)os.Version.Major, (uint)os.Version.Minor, 0, (uint)((int)os.Platform), SPinfo);
+                    OSVersionInfo osVersion = new OSVersionInfo((uint)os.Version.Build, (uint)os.Version.Major, (uint)os.Version.Minor, 0, (uint)os.Platform, SPinfo);
 
                     m_service.SetSessionInfo(device, computer, app, osVersion);
 
